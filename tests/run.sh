@@ -9,7 +9,7 @@ run() {
 	rm -f build/started.log
 	timeout 60 "${@:3}" > build/case.log 2>&1 &
 	[ -z "$1" ] || timeout 30 xdotool search --sync --name "$1" key $2 2> /dev/null
-	wait $!
+	{ wait $!; } 2> /dev/null
 	for i in $(seq 50); do [ -s build/started.log ] && break; sleep 0.2; done
 }
 
