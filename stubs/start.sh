@@ -4,7 +4,7 @@
 # launcher in build/ with the update server stand-in as its proxy. Usage: stubs/start.sh [VERSION]
 set -e
 cd "$(dirname "$0")/.."
-port=${PORT:-8431}
+port=8431
 dotnet build src -o build -v q -nologo > /dev/null
 dotnet build stubs -o build/stubs -v q -nologo > /dev/null
 mkdir -p build/www/torrentfeed/current
