@@ -158,9 +158,11 @@ namespace TorrentFeed2
 					myWebRequest.Proxy = WebProxy.GetDefaultProxy();
 
 					// Get the response.
-					StreamReader reader = new StreamReader(myWebRequest.GetResponse().GetResponseStream());
-					String newFeeds = reader.ReadToEnd().Replace("\n","");
-					returnvalue = newFeeds;
+					using (StreamReader reader = new StreamReader(myWebRequest.GetResponse().GetResponseStream()))
+					{
+						String newFeeds = reader.ReadToEnd().Replace("\n","");
+						returnvalue = newFeeds;
+					}
 
 				}
 				catch (Exception ex)
@@ -187,7 +189,14 @@ namespace TorrentFeed2
 			{
 				XmlDocument newVersionDoc = new XmlDocument();
 				newVersionDoc.XmlResolver = null;
-				newVersionDoc.LoadXml(xmlPath);
+				try
+				{
+					newVersionDoc.LoadXml(xmlPath);
+				}
+				catch (XmlException ex)
+				{
+					MessageBox.Show(ex.Message, "Proxy error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+				}
 
 				this.progressBar1.Value = 20;
 			
@@ -215,8 +224,16 @@ namespace TorrentFeed2
 					MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly) == DialogResult.Yes)
 					
 				{
-					GetUrl();
-					return true;
+					try
+					{
+						GetUrl();
+						return true;
+					}
+					catch (WebException ex)
+					{
+						MessageBox.Show(ex.Message, "Proxy error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+						return false;
+					}
 				}
 				else
 				{

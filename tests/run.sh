@@ -38,5 +38,21 @@ check "newer version, No: client started, no installer downloaded" \
 run "Proxy error" Return env -C build MONO_IOMAP=all http_proxy=http://127.0.0.1:9 mono Launcher.exe
 check "server unreachable: Proxy error shown, then client started" '[ "$(cat build/started.log)" = torrentfeed2.exe ]'
 
+# An update server that offers a newer version but has no installer, then one that answers with no XML.
+mkdir -p build/bad/torrentfeed/current
+echo "<version><current>2.1.0</current></version>" > build/bad/torrentfeed/current/version.xml
+python3 stubs/update_server.py 8432 build/bad 2> /dev/null &
+server=$!
+sleep 1
+launch="env -C build MONO_IOMAP=all http_proxy=http://127.0.0.1:8432 mono Launcher.exe"
+run "New version available" "Return search --sync --name Proxy.error key Return" $launch
+check "newer version, Yes, download fails: Proxy error shown, then client started" \
+	'[ "$(cat build/started.log)" = torrentfeed2.exe ] && [ ! -e build/installer.exe ]'
+
+echo "Service unavailable" > build/bad/torrentfeed/current/version.xml
+run "Proxy error" Return $launch
+check "version.xml not XML: Proxy error shown, then client started" '[ "$(cat build/started.log)" = torrentfeed2.exe ]'
+kill $server
+
 echo "$passed passed, $failed failed"
 [ $failed -eq 0 ]
