@@ -160,8 +160,7 @@ namespace TorrentFeed2
 					// Get the response.
 					using (StreamReader reader = new StreamReader(myWebRequest.GetResponse().GetResponseStream()))
 					{
-						String newFeeds = reader.ReadToEnd().Replace("\n","");
-						returnvalue = newFeeds;
+						returnvalue = reader.ReadToEnd().Replace("\n","");
 					}
 
 				}
@@ -177,21 +176,18 @@ namespace TorrentFeed2
 			this.Text = "Checking for new version...";		
 			this.progressBar1.Value = 10;
 
-			string errorContainer = String.Empty;
 			string newVersion = "";
 					
 			GetOnlineVersion();		
 			
 
-			string xmlPath = returnvalue;
-
-			if (!String.IsNullOrEmpty(xmlPath))
+			if (!String.IsNullOrEmpty(returnvalue))
 			{
 				XmlDocument newVersionDoc = new XmlDocument();
 				newVersionDoc.XmlResolver = null;
 				try
 				{
-					newVersionDoc.LoadXml(xmlPath);
+					newVersionDoc.LoadXml(returnvalue);
 				}
 				catch (XmlException ex)
 				{
