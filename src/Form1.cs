@@ -14,7 +14,7 @@ namespace TorrentFeed2
 	public class Form1 : System.Windows.Forms.Form
 	{
 		private System.Windows.Forms.ProgressBar progressBar1;
-		private string returnvalue;
+		private string versionXml;
 		private frmSplash mySplash;
 
 		public void DisposeSplashWindow(Object stateInfo)
@@ -160,7 +160,7 @@ namespace TorrentFeed2
 					// Get the response.
 					using (StreamReader reader = new StreamReader(myWebRequest.GetResponse().GetResponseStream()))
 					{
-						returnvalue = reader.ReadToEnd().Replace("\n","");
+						versionXml = reader.ReadToEnd().Replace("\n","");
 					}
 
 				}
@@ -181,13 +181,13 @@ namespace TorrentFeed2
 			GetOnlineVersion();		
 			
 
-			if (!String.IsNullOrEmpty(returnvalue))
+			if (!String.IsNullOrEmpty(versionXml))
 			{
 				XmlDocument newVersionDoc = new XmlDocument();
 				newVersionDoc.XmlResolver = null;
 				try
 				{
-					newVersionDoc.LoadXml(returnvalue);
+					newVersionDoc.LoadXml(versionXml);
 				}
 				catch (XmlException ex)
 				{
